@@ -9,7 +9,8 @@ namespace Meme2.GameClasses
 {
     public class Network
     {
-        private string Address = "https://draw.example";
+        // The game's server; a test or a run points it at a server on this machine.
+        public static string Address = "https://draw.example";
 
         /// <summary>
         /// Every request is a POST through Post; the reply reaches source.setResponse only when the
