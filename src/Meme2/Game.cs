@@ -172,13 +172,13 @@ namespace Meme2
         public PaintLine GetNextDrawLine()
         {
 
+            if (drawings.Count > currentDrawing + 1 && drawings[currentDrawing].isPainted())
+            {
+                currentDrawing++;
+            }
             if (drawings.Count > currentDrawing)
             {
                 return drawings[currentDrawing].GetNextDrawLine();
-            }
-            else if (drawings.Count > currentDrawing + 1 && drawings[currentDrawing].isPainted())
-            {
-                return drawings[currentDrawing++].GetNextDrawLine();
             }
             
             return null;
