@@ -139,7 +139,7 @@ namespace Meme2
             // This button gives up on the word: GuessDone receives true here, while a correct
             // guess passes false.
             gE.GuessDone(true);
-            NavigationService.Navigate(new Uri("/ResultPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri("/Statistics.xaml", UriKind.Relative));
         }
 
         private void Guess_Key(object sender, System.Windows.Input.KeyEventArgs e)
@@ -151,7 +151,7 @@ namespace Meme2
                 // Clears the back stack so back from the result page cannot return to this guess.
                 while (NavigationService.CanGoBack)
                     NavigationService.RemoveBackEntry();
-                NavigationService.Navigate(new Uri("/ResultPage.xaml", UriKind.Relative));
+                NavigationService.Navigate(new Uri("/Statistics.xaml", UriKind.Relative));
             }
         }
 
