@@ -33,21 +33,17 @@ namespace System.Windows.Media
 {
     public struct Color
     {
-        public byte A, R, G, B;
     }
 
     public static class Colors
     {
-        public static Color Black { get { return new Color { A = 255 }; } }
+        public static Color Black { get { return new Color(); } }
     }
 
     public class SolidColorBrush
     {
-        public Color Color;
-
         public SolidColorBrush(Color color)
         {
-            Color = color;
         }
     }
 }
