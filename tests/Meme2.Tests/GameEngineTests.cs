@@ -84,7 +84,7 @@ namespace Meme2.Tests
             return GameEngine.games.Single();
         }
 
-        private static Drawing Drawing(params int[] line)
+        private static Drawing DrawingOf(params int[] line)
         {
             Drawing drawing = new Drawing();
             for (int i = 0; i < line.Length; i += 6)
@@ -191,8 +191,8 @@ namespace Meme2.Tests
         {
             Register("ann");
             Register("bob");
-            Drawing first = Drawing(10, 20, 30, 40, 1, 5, 30, 40, 35, 41, 1, 5);
-            Drawing second = Drawing(100, 200, 110, 210, 6, 12);
+            Drawing first = DrawingOf(10, 20, 30, 40, 1, 5, 30, 40, 35, 41, 1, 5);
+            Drawing second = DrawingOf(100, 200, 110, 210, 6, 12);
             Draw("ann", "bob", "katt", first, second);
 
             Game game = GameEngine.games.Single();
@@ -220,7 +220,7 @@ namespace Meme2.Tests
         {
             Register("ann");
             Register("bob");
-            Draw("ann", "bob", "katt", Drawing(1, 2, 3, 4, 6, 10));
+            Draw("ann", "bob", "katt", DrawingOf(1, 2, 3, 4, 6, 10));
 
             Game game = GameEngine.games.Single();
             GameEngine.activeGame = game;
