@@ -96,23 +96,25 @@ namespace Meme2
         }
 
         /// <summary>
-        /// The name is stored before the server answers, so a failed registration leaves a name set
-        /// with the id still -1.
+        /// The name is stored and any earlier id dropped before the server answers, so a failed
+        /// registration leaves a name set with the id still -1.
         /// </summary>
         public void createUser(string username, string password, string email)
         {
+            GameEngine.playerId = -1;
             setUsername(username);
             net.CreateUser(new GetLoginListener(), username, password, email);
         }
 
         /// <summary>
-        /// Games and the active game from any earlier session are dropped before the id lookup, so
-        /// the new player sees none of them.
+        /// Games, the active game and the player id from any earlier session are dropped before the
+        /// id lookup, so the new player sees none of them.
         /// </summary>
         public void LoginUser(string username)
         {
             GameEngine.games.Clear();
             activeGame = null;
+            GameEngine.playerId = -1;
             setUsername(username);
             GetPlayerId();
 

@@ -121,6 +121,12 @@ namespace Meme2.Tests
             gE.LoginUser("nobody");
             WaitFor(() => MessageBox.Shown.Any(message => message.Contains("nobody")));
             Assert.False(gE.isLoggedIn());
+
+            // A login over a session whose id is still set does not keep that id.
+            Login("ann");
+            gE.LoginUser("nemo");
+            WaitFor(() => MessageBox.Shown.Any(message => message.Contains("nemo")));
+            Assert.False(gE.isLoggedIn());
         }
 
         [Fact]
