@@ -252,6 +252,10 @@ namespace Meme2.Tests
             WaitFor(() => completed != null);
             Assert.NotNull(completed.Error);
             Assert.Null(completed.Result);
+
+            // Through Network the player is told of the failure.
+            gE.LoginUser("ann");
+            WaitFor(() => MessageBox.Shown.Contains(completed.Error.Message));
         }
     }
 }

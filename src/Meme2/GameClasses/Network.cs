@@ -122,8 +122,8 @@ namespace Meme2.GameClasses
         }
 
         /// <summary>
-        /// Failed requests are dropped without notice, so the caller's response handler is never
-        /// called for them. Exceptions thrown while setting up the request are swallowed as well.
+        /// A failed request, or an exception while setting it up, never reaches the caller's
+        /// response handler; the player is shown its error message instead.
         /// </summary>
         public void Post(Networking source, Dictionary<string, object> param, string uri) {
             try
@@ -135,11 +135,14 @@ namespace Meme2.GameClasses
                     {
                         source.setResponse(e.Result);
                     }
-                    
+                    else
+                    {
+                        MessageBox.Show(e.Error.Message);
+                    }
                 };
                 postClientSearch.DownloadStringAsync(new Uri(uri, UriKind.Absolute));
             }
-            catch (Exception) { } //No internet...
+            catch (Exception ex) { MessageBox.Show(ex.Message); } //No internet...
         }
     }
 }
