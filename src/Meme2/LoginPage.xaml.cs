@@ -36,7 +36,8 @@ namespace Meme2
                     gE = (GameEngine)bajs;
                     if (gE.isLoggedIn())
                     {
-                        NavigationService.GoBack();
+                        // The back stack is empty now, so the games page is opened anew.
+                        NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
                     }
                 }
             }
