@@ -123,6 +123,9 @@ namespace Meme2
                 // LoadDrawData.
                 game.drawings = null;
                 gE.LoadDrawData();
+                // Restarts the replay that OnNavigatedFrom stopped, e.g. on coming back from the
+                // result page.
+                dt.Start();
             }
             base.OnNavigatedTo(e);
         }
