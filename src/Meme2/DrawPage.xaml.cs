@@ -45,7 +45,7 @@ namespace Meme2
                 {
                     gE = (GameEngine)bajs;
                     this.game = GameEngine.activeGame;
-                    WordText.Text += " " + game.word;
+                    WordText.Text = "Draw: " + game.word;
                 }
             }
             base.OnNavigatedTo(e);
