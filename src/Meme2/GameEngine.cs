@@ -400,8 +400,6 @@ namespace Meme2
                     List<Drawing> drawings = new List<Drawing>();
 
                     String[] penis = response.Split('#');
-                    g.word = penis[0];
-                    g.language = Int32.Parse(penis[1]);
                     foreach (var drawing in penis[2].Split('\n'))
                     {
                         if (drawing.Length > 1)
@@ -434,8 +432,10 @@ namespace Meme2
                         }
                     }
 
-                    // Drawings replace the game's list only after the whole reply parses; on any
-                    // error the old drawings stay.
+                    // Word, language and drawings replace the game's only after the whole reply
+                    // parses; on any error the old ones stay.
+                    g.language = Int32.Parse(penis[1]);
+                    g.word = penis[0];
                     GameEngine.activeGame.drawings = drawings;
                 }
                 catch (Exception)
