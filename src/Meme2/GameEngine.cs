@@ -313,13 +313,11 @@ namespace Meme2
                         if (topic.Length > 1)
                         {
                             var wordplayer = topic.Split('&');
-                            var player = wordplayer[0];
-                            var word = wordplayer[1];
 
-                            List<string> tp = new List<string>();
-                            tp.Add(wordplayer[0]);
-                            tp.Add(wordplayer[1]);
-                            GameEngine.activeGame.history.Add(tp);
+                            List<string> pair = new List<string>();
+                            pair.Add(wordplayer[0]);
+                            pair.Add(wordplayer[1]);
+                            GameEngine.activeGame.history.Add(pair);
                         }
                     }
                 }
@@ -356,13 +354,13 @@ namespace Meme2
                     {
                         if (row.Length > 1)
                         {
-                            var eles = row.Split('&');
+                            var fields = row.Split('&');
 
-                            String gameId = eles[0];
+                            String gameId = fields[0];
 
-                            string[] uDatas = eles[1].Split('%');
+                            string[] names = fields[1].Split('%');
                             List<Player> players = new List<Player>();
-                            foreach (String s in uDatas)
+                            foreach (String s in names)
                             {
                                 // Empty names from a trailing '%' are skipped.
                                 if(s.Length > 0)
@@ -371,8 +369,8 @@ namespace Meme2
 
                             Game game = new Game(GameEngine.player, players);
                             game.GameId = int.Parse(gameId);
-                            game.curPlaying = ((int.Parse(eles[2]) == 1) ? true : false);
-                            game.hasAnswered = ((int.Parse(eles[3]) == 1) ? true : false);
+                            game.curPlaying = ((int.Parse(fields[2]) == 1) ? true : false);
+                            game.hasAnswered = ((int.Parse(fields[3]) == 1) ? true : false);
 
                             GameEngine.games.Add(game);
                         }
@@ -399,19 +397,19 @@ namespace Meme2
 
                     List<Drawing> drawings = new List<Drawing>();
 
-                    String[] penis = response.Split('#');
-                    foreach (var drawing in penis[2].Split('\n'))
+                    String[] fields = response.Split('#');
+                    foreach (var drawing in fields[2].Split('\n'))
                     {
                         if (drawing.Length > 1)
                         {
                             Drawing d = new Drawing();
-                            foreach (var pla in drawing.Split('$'))
+                            foreach (var entry in drawing.Split('$'))
                             {
                                 // Entries of five characters or fewer are skipped as fragments of
                                 // the split.
-                                if (pla.Length > 5)
+                                if (entry.Length > 5)
                                 {
-                                    var points = pla.Split('-');
+                                    var points = entry.Split('-');
 
                                     if (points.Length > 3)
                                     {
@@ -434,8 +432,8 @@ namespace Meme2
 
                     // Word, language and drawings replace the game's only after the whole reply
                     // parses; on any error the old ones stay.
-                    g.language = Int32.Parse(penis[1]);
-                    g.word = penis[0];
+                    g.language = Int32.Parse(fields[1]);
+                    g.word = fields[0];
                     GameEngine.activeGame.drawings = drawings;
                 }
                 catch (Exception)
@@ -456,8 +454,8 @@ namespace Meme2
                 {
                     if (row.Length > 1)
                     {
-                        var eles = row.Split('%');
-                        GameEngine.searchList.Add(new Player(Int32.Parse(eles[0]), eles[1]));
+                        var fields = row.Split('%');
+                        GameEngine.searchList.Add(new Player(Int32.Parse(fields[0]), fields[1]));
                     }
                 }
             }
