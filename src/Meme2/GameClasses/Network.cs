@@ -128,8 +128,8 @@ namespace Meme2.GameClasses
         public void Post(Networking source, Dictionary<string, object> param, string uri) {
             try
             {
-                PostClient postClientSearch = new PostClient(param);
-                postClientSearch.DownloadStringCompleted += delegate(object sender, DownloadStringCompletedEventArgs e)
+                PostClient postClient = new PostClient(param);
+                postClient.DownloadStringCompleted += delegate(object sender, DownloadStringCompletedEventArgs e)
                 {
                     if (e.Error == null)
                     {
@@ -140,7 +140,7 @@ namespace Meme2.GameClasses
                         MessageBox.Show(e.Error.Message);
                     }
                 };
-                postClientSearch.DownloadStringAsync(new Uri(uri, UriKind.Absolute));
+                postClient.DownloadStringAsync(new Uri(uri, UriKind.Absolute));
             }
             catch (Exception ex) { MessageBox.Show(ex.Message); } //No internet...
         }
