@@ -40,10 +40,10 @@ namespace Meme2
         {
             if (phoneAppService.State.ContainsKey("gE"))
             {
-                object bajs;
-                if (phoneAppService.State.TryGetValue("gE", out bajs))
+                object obj;
+                if (phoneAppService.State.TryGetValue("gE", out obj))
                 {
-                    gE = (GameEngine)bajs;
+                    gE = (GameEngine)obj;
                     this.game = GameEngine.activeGame;
                     WordText.Text = "Draw: " + game.word;
                 }

@@ -30,10 +30,10 @@ namespace Meme2
             // The engine is shared between pages through application state under the key "gE".
             if (phoneAppService.State.ContainsKey("gE"))
             {
-                object bajs;
-                if (phoneAppService.State.TryGetValue("gE", out bajs))
+                object obj;
+                if (phoneAppService.State.TryGetValue("gE", out obj))
                 {
-                    gE = (GameEngine)bajs;
+                    gE = (GameEngine)obj;
                     if (gE.isLoggedIn())
                     {
                         // The back stack is empty now, so the games page is opened anew.

@@ -107,7 +107,7 @@ namespace Meme2
             if (e.AddedItems.Count > 0)
             {
                 Game game = (Game)e.AddedItems[0];
-                GameEngine.activeGame = game as Game;
+                GameEngine.activeGame = game;
                 // Clearing the selection lets the same game be tapped again later; this re-enters
                 // the handler with no added items, and that call does nothing.
                 GameList.SelectedIndex = -1;
