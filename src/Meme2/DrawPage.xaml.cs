@@ -29,8 +29,8 @@ namespace Meme2
         public DrawPage()
         {
             InitializeComponent();
-            this.DrawCanvas.MouseMove += new MouseEventHandler(ContentPanelCanvas_MouseMove);
-            this.DrawCanvas.MouseLeftButtonDown += new MouseButtonEventHandler(ContentPanelCanvas_MouseLeftButtonDown);
+            this.DrawCanvas.MouseMove += new MouseEventHandler(DrawCanvas_MouseMove);
+            this.DrawCanvas.MouseLeftButtonDown += new MouseButtonEventHandler(DrawCanvas_MouseLeftButtonDown);
             // Starts with the Drawing's default brush, colour and size until the user changes
             // them.
             currentDrawing = new Drawing();
@@ -51,7 +51,7 @@ namespace Meme2
             base.OnNavigatedTo(e);
         }
 
-        private void ContentPanelCanvas_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void DrawCanvas_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Starting from a point 2 px off makes a single tap leave a visible mark instead of a
             // zero-length line.
@@ -60,7 +60,7 @@ namespace Meme2
             this.DrawLine(new System.Windows.Point(currentPoint.X + 2, currentPoint.Y + 2));
         }
 
-        private void ContentPanelCanvas_MouseMove(object sender, MouseEventArgs e)
+        private void DrawCanvas_MouseMove(object sender, MouseEventArgs e)
         {
             this.DrawLine(e.GetPosition(DrawCanvas));
         }

@@ -50,12 +50,12 @@ namespace Meme2
                 PaintLine tempLine = GameEngine.activeGame.GetNextDrawLine();
                 if (tempLine != null)
                 {
-                    ContentPanelCanvas(tempLine);
+                    DrawLine(tempLine);
                 }
             }
         }
 
-        private void ContentPanelCanvas(PaintLine pLine)
+        private void DrawLine(PaintLine pLine)
         {
             Line tempLine = new Line { X1 = pLine.startPos.X, Y1 = pLine.startPos.Y, X2 = pLine.endPos.X, Y2 = pLine.endPos.Y };
             tempLine.Stroke = ColorIdToBrush(pLine.color);
