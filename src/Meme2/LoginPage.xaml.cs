@@ -54,7 +54,7 @@ namespace Meme2
 
         private void CreateUser_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            gE.createUser(UsernameBox2.Text, textBox4.Text, textBox3.Text);
+            gE.createUser(UsernameBox2.Text, PasswordBox2.Text, EmailBox2.Text);
             dt.Start();
         }
 
